@@ -167,9 +167,9 @@ public class Host
     {
         Input.values.Clear();
         foreach ((string name, float value) in input) Input.values[name] = value;
+        Time.deltaTime = 0.02f;
         for (int i = 0; i < frames; i++)
         {
-            Time.deltaTime = 0.02f;
             Send("FixedUpdate");
             foreach (GameObject go in GameObject.all.ToArray())
             {

@@ -275,8 +275,9 @@ namespace UnityEngine
         void MoveAlong(Vector3 step)
         {
             transform.position += step;
+            Bounds moved = bounds;
             foreach (Collider other in Physics.Colliders())
-                if (other != this && !other.isTrigger && bounds.Intersects(other.bounds))
+                if (other != this && !other.isTrigger && moved.Intersects(other.bounds))
                 {
                     transform.position -= step;
                     return;
@@ -348,7 +349,10 @@ namespace UnityEngine
             get
             {
                 foreach (GameObject go in GameObject.all)
-                    if (go.tag == "MainCamera" && go.activeInHierarchy && go.GetComponent<Camera>() != null) return go.GetComponent<Camera>();
+                {
+                    Camera camera = go.GetComponent<Camera>();
+                    if (camera != null && go.tag == "MainCamera" && go.activeInHierarchy) return camera;
+                }
                 return null;
             }
         }

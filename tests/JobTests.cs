@@ -78,7 +78,7 @@ public class JobTests
         Assert.False(h.pc.fpCamera.gameObject.activeSelf);
         Assert.True(h.pc.mainCamera.gameObject.activeSelf);
         h.Play(200);
-        Near(0f, Quaternion.Inverse(h.pc.fpCamera.transform.localRotation).x, 0.001f);
+        Near(0f, h.pc.fpCamera.transform.localRotation.x, 0.001f);
     }
 
     [Theory]
