@@ -54,6 +54,7 @@ public class Interactible : MonoBehaviour {
         };
         aClose = () => {
             state = false;
+            timeOpen = 0;
             RefreshActions();
         };
         aLock = () => {
@@ -81,6 +82,7 @@ public class Interactible : MonoBehaviour {
                 if (timeOpen < 0) {
                     timeOpen = 0;
                     state = false;
+                    RefreshActions();
                 }
             }
         }
@@ -90,13 +92,13 @@ public class Interactible : MonoBehaviour {
                 if (translate)
                     transform.localPosition = Vector3.Lerp(transform.localPosition, finalPos, speed);
                 if (rotate)
-                    transform.localEulerAngles = Vector3.Lerp(transform.localEulerAngles, finalRot, speed);
+                    transform.localRotation = Quaternion.Slerp(transform.localRotation, Quaternion.Euler(finalRot), speed);
             }
             else {
                 if (translate)
                     transform.localPosition = Vector3.Lerp(transform.localPosition, startPos, speed);
                 if (rotate)
-                    transform.localEulerAngles = Vector3.Lerp(transform.localEulerAngles, startRot, speed);
+                    transform.localRotation = Quaternion.Slerp(transform.localRotation, Quaternion.Euler(startRot), speed);
             }
         }
     }
@@ -116,6 +118,7 @@ public class Interactible : MonoBehaviour {
         if (exiting != null) {
             pc = exiting;
             RemoveActions();
+            pc = null;
         }
     }
 

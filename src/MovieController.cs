@@ -15,8 +15,9 @@ public class MovieController : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // The frame reaching frameCount marks the end. Scene index 1 in the build is loaded then.
-        if(vp.frame == (long)vp.frameCount)
+        // Frames run from 0 to frameCount - 1, so the last one marks the end. Scene index 1 in the
+        // build is loaded then.
+        if(vp.frame == (long)vp.frameCount - 1)
         {
             SceneManager.LoadScene(1);
         }

@@ -44,8 +44,9 @@ public class TrafficAgent : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // Whenever the agent has no path, move to the next waypoint, wrapping back to the first.
-        if(!nma.hasPath)
+        // Whenever the agent has no path and none is being computed, move to the next waypoint,
+        // wrapping back to the first.
+        if(!nma.pathPending && !nma.hasPath)
         {
             index++;
             if (index == waypoints.Count) index = 0;

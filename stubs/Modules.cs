@@ -42,21 +42,29 @@ namespace UnityEngine.UI
 
 namespace UnityEngine.AI
 {
-    // Drives straight at its destination, and drops the path on arrival.
+    // Drives straight at its destination, and drops the path on arrival. A path asked for is
+    // pending until it is found after the frame's updates, as Unity's navigation step runs then.
     public class NavMeshAgent : Component
     {
         public bool isStopped;
         public int avoidancePriority = 50;
         public float speed = 3.5f;
         public bool hasPath { get; private set; }
+        public bool pathPending { get; private set; }
 
         Vector3 destination;
 
         public bool SetDestination(Vector3 target)
         {
             destination = target;
-            hasPath = true;
+            pathPending = true;
             return true;
+        }
+
+        void LateUpdate()
+        {
+            if (pathPending) hasPath = true;
+            pathPending = false;
         }
 
         void Update()
@@ -81,10 +89,10 @@ namespace UnityEngine.Video
         public long frame;
         public ulong frameCount;
 
-        // One frame further each update, until frame stands on frameCount, the end.
+        // One frame further each update, until frame stands on the last one, frameCount - 1.
         void Update()
         {
-            if (frame < (long)frameCount) frame++;
+            if (frame < (long)frameCount - 1) frame++;
         }
     }
 }

@@ -45,6 +45,8 @@ namespace UnityEngine
         // Turns around z first, then x, then y, in degrees.
         public static Quaternion Euler(float x, float y, float z) => Turn(0, 1, 0, y) * Turn(1, 0, 0, x) * Turn(0, 0, 1, z);
 
+        public static Quaternion Euler(Vector3 euler) => Euler(euler.x, euler.y, euler.z);
+
         static Quaternion Turn(float axisX, float axisY, float axisZ, float degrees)
         {
             float s = (float)Math.Sin(degrees * Math.PI / 360), c = (float)Math.Cos(degrees * Math.PI / 360);
@@ -173,7 +175,6 @@ namespace UnityEngine
         Transform parentTransform;
         internal readonly List<Transform> children = new List<Transform>();
         Quaternion local = Quaternion.identity;
-        Vector3 localEuler;
 
         public Vector3 localPosition;
 
@@ -198,14 +199,14 @@ namespace UnityEngine
         public Quaternion localRotation
         {
             get => local;
-            set { local = value; localEuler = value.eulerAngles; }
+            set => local = value;
         }
 
-        // Kept as set, so that angles eased one step at a time read back the same.
+        // Read back from the rotation, as Unity does: each angle in [0, 360).
         public Vector3 localEulerAngles
         {
-            get => localEuler;
-            set { localEuler = value; local = Quaternion.Euler(value.x, value.y, value.z); }
+            get => local.eulerAngles;
+            set => local = Quaternion.Euler(value);
         }
 
         public Quaternion rotation

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.AI;
@@ -159,7 +160,8 @@ public class JobTests
         Start();
         Assert.Equal(0f, h.pc.ppp.chromaticAberration.settings.intensity);
         Assert.Equal(0f, h.pc.ppp.grain.settings.intensity);
-        TeleportPlayer(20);
+        // 20 from the origin at the player's height of 1, so the curve gets 0.5 and the noise its bounds.
+        TeleportPlayer(MathF.Sqrt(399));
         h.Play(1);
         Near(5f, h.pc.ppp.chromaticAberration.settings.intensity, 0.05f);
         Assert.InRange(h.pc.ppp.grain.settings.intensity, 0.4f, 0.6f);
@@ -209,12 +211,12 @@ public class JobTests
     {
         h.doorScript.autoClose = 1;
         h.doorScript.rotate = h.doorScript.setStartRot = true;
-        h.doorScript.finalRot = new Vector3(0, 90, 0);
+        h.doorScript.finalRot = new Vector3(0, -90, 0);
         HoldActionAt(11);
         h.Click(0);
         h.Play(40);
         Assert.True(h.doorScript.state);
-        Assert.InRange(h.door.transform.localEulerAngles.y, 80f, 90f);
+        Assert.InRange(h.door.transform.localEulerAngles.y, 270f, 280f);
         h.Play(15);
         Assert.False(h.doorScript.state);
     }
@@ -269,7 +271,7 @@ public class JobTests
         SceneManager.loadedScene = -1;
         h.video.frameCount = 10;
         Start();
-        h.Play(8);
+        h.Play(7);
         Assert.Equal(-1, SceneManager.loadedScene);
         h.Play(1);
         Assert.Equal(1, SceneManager.loadedScene);
