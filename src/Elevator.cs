@@ -71,8 +71,7 @@ public class Elevator : MonoBehaviour
             floors[lastFloor].door.transform.localPosition = Vector3.Lerp(floors[lastFloor].door.transform.localPosition, floors[lastFloor].closedPos, doorSpeed);
 
             Vector3 direction = floors[floor].position - elevator.transform.localPosition;
-            Vector3 normalize = direction.normalized;
-            Vector3 move = normalize * elevatorSpeed * Time.deltaTime;
+            Vector3 move = direction.normalized * elevatorSpeed * Time.deltaTime;
 
             // Clamp the step so the final frame lands on the target instead of overshooting.
             if(move.magnitude > direction.magnitude)

@@ -56,7 +56,7 @@ public class PlayerController : MonoBehaviour {
         ApplyElectronicGlitch(0);
 
         // Loads both language files now rather than on the first action label.
-        Locales l = Locales.GetInstance();
+        Locales.GetInstance();
         
 
         // Empties every button slot set up in the scene.
