@@ -64,15 +64,14 @@ public class Host
     public Host()
     {
         GameObject.all.Clear();
-        Vector3 zero = new Vector3(0, 0, 0);
         floor = Box("Floor", new Vector3(0, -0.5f, 0), new Vector3(200, 1, 200), false);
         wall = Box("Wall", new Vector3(0, 2, -4), new Vector3(10, 4, 1), false);
 
         player = Box("Player", new Vector3(0, 1, 0), new Vector3(1, 2, 1), false, true);
         GameObject pivot = Make("Camera Pivot", new Vector3(0, 1.5f, 0), player);
-        GameObject mainCamera = Make("Main Camera", zero, pivot);
+        GameObject mainCamera = Make("Main Camera", Vector3.zero, pivot);
         mainCamera.tag = "MainCamera";
-        GameObject fpCamera = Make("First Person Camera", zero, pivot);
+        GameObject fpCamera = Make("First Person Camera", Vector3.zero, pivot);
         ch = pivot.AddComponent<CameraHit>();
         ch.minDist = 1;
         ch.maxDist = 6;
@@ -92,18 +91,18 @@ public class Host
         pc.electronicRangeCurve = pc.aberrationNoiseCurve = pc.colorNoiseCurve = AnimationCurve.Linear(0, 0, 1, 1);
         pc.m_MouseLook = new MouseLook();
         pc.ppp = new PostProcessingProfile();
-        pc.actionBar = Make("Action Bar", zero);
+        pc.actionBar = Make("Action Bar", Vector3.zero);
         pc.actionBar.SetActive(false);
         pc.actionButtons = new List<Button>();
         pc.actionTexts = new List<Text>();
         for (int i = 0; i < 4; i++)
         {
-            GameObject slot = Make("Action " + i, zero, pc.actionBar);
+            GameObject slot = Make("Action " + i, Vector3.zero, pc.actionBar);
             pc.actionButtons.Add(slot.AddComponent<Button>());
             pc.actionTexts.Add(slot.AddComponent<Text>());
         }
-        pc.pressE = Make("Press E", zero);
-        pc.scroll = Make("Scroll Hint", zero);
+        pc.pressE = Make("Press E", Vector3.zero);
+        pc.scroll = Make("Scroll Hint", Vector3.zero);
 
         door = Box("Door", new Vector3(0, 1, 12), new Vector3(8, 4, 4), true);
         doorScript = door.AddComponent<Interactible>();
@@ -112,7 +111,7 @@ public class Host
 
         GameObject shaft = Make("Elevator", new Vector3(-6, 0, 24));
         elevator = shaft.AddComponent<Elevator>();
-        elevator.elevator = Make("Car", zero, shaft);
+        elevator.elevator = Make("Car", Vector3.zero, shaft);
         elevator.door1 = Make("Car Door 1", new Vector3(-0.5f, 0, -1), elevator.elevator);
         elevator.door2 = Make("Car Door 2", new Vector3(0.5f, 0, -1), elevator.elevator);
         elevator.d1ClosedPos = elevator.door1.transform.localPosition;
@@ -136,7 +135,7 @@ public class Host
         traffic.GetComponent<NavMeshAgent>().speed = 8;
         traffic.waypoints = new List<Transform> { Make("Waypoint 1", new Vector3(30, 0, 10)).transform, Make("Waypoint 2", new Vector3(40, 0, 10)).transform, Make("Waypoint 3", new Vector3(40, 0, 0)).transform };
 
-        GameObject intro = Make("Intro Movie", zero);
+        GameObject intro = Make("Intro Movie", Vector3.zero);
         video = intro.AddComponent<VideoPlayer>();
         video.frameCount = 250;
         intro.AddComponent<MovieController>().vp = video;

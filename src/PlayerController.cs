@@ -116,7 +116,7 @@ public class PlayerController : MonoBehaviour {
     }
 
     void FixedUpdate () {
-        Vector3 movement = new Vector3(0, 0, 0);
+        Vector3 movement = Vector3.zero;
         float rot = 0;
         // Input is applied only while the key is held, which ignores the axis smoothing tail after
         // release.
@@ -154,7 +154,7 @@ public class PlayerController : MonoBehaviour {
         transform.Rotate(0f, rot * Time.deltaTime, 0f, Space.Self);
 
         // Distance from the world origin.
-        float dist = Vector3.Distance(new Vector3(0, 0, 0), transform.position);
+        float dist = Vector3.Distance(Vector3.zero, transform.position);
 
         if (dist > electronicRange)
         {
@@ -202,14 +202,14 @@ public class PlayerController : MonoBehaviour {
 
         // These curves are set to neutral, so only the basic values and the channel mixer change
         // the image.
-        c.curves.hueVShue = new ColorGradingCurve(AnimationCurve.Linear(0.5f, 0.5f, 0.5f, 0.5f), 0, false, new Vector2(1f, 1f));
-        c.curves.hueVSsat = new ColorGradingCurve(AnimationCurve.Linear(0.5f, 0.5f, 0.5f, 0.5f), 0, false, new Vector2(1f, 1f));
-        c.curves.lumVSsat = new ColorGradingCurve(AnimationCurve.Linear(0.5f, 0.5f, 0.5f, 0.5f), 0, false, new Vector2(1f, 1f));
-        c.curves.satVSsat = new ColorGradingCurve(AnimationCurve.Linear(0.5f, 0.5f, 0.5f, 0.5f), 0, false, new Vector2(1f, 1f));
-        c.curves.master = new ColorGradingCurve(AnimationCurve.Linear(0, 0, 1, 1), 0, false, new Vector2(1f, 1f));
-        c.curves.red = new ColorGradingCurve(AnimationCurve.Linear(0, 0, 1, 1), 0, false, new Vector2(1f, 1f));
-        c.curves.green = new ColorGradingCurve(AnimationCurve.Linear(0, 0, 1, 1), 0, false, new Vector2(1f, 1f));
-        c.curves.blue = new ColorGradingCurve(AnimationCurve.Linear(0, 0, 1, 1), 0, false, new Vector2(1f, 1f));
+        c.curves.hueVShue = new ColorGradingCurve(AnimationCurve.Linear(0.5f, 0.5f, 0.5f, 0.5f), 0, false, Vector2.one);
+        c.curves.hueVSsat = new ColorGradingCurve(AnimationCurve.Linear(0.5f, 0.5f, 0.5f, 0.5f), 0, false, Vector2.one);
+        c.curves.lumVSsat = new ColorGradingCurve(AnimationCurve.Linear(0.5f, 0.5f, 0.5f, 0.5f), 0, false, Vector2.one);
+        c.curves.satVSsat = new ColorGradingCurve(AnimationCurve.Linear(0.5f, 0.5f, 0.5f, 0.5f), 0, false, Vector2.one);
+        c.curves.master = new ColorGradingCurve(AnimationCurve.Linear(0, 0, 1, 1), 0, false, Vector2.one);
+        c.curves.red = new ColorGradingCurve(AnimationCurve.Linear(0, 0, 1, 1), 0, false, Vector2.one);
+        c.curves.green = new ColorGradingCurve(AnimationCurve.Linear(0, 0, 1, 1), 0, false, Vector2.one);
+        c.curves.blue = new ColorGradingCurve(AnimationCurve.Linear(0, 0, 1, 1), 0, false, Vector2.one);
 
         // With inten 0.5 and noise1 0.2, contrast falls in [1.4, 1.6] and saturation in [0.4,
         // 0.6].
